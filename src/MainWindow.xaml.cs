@@ -566,6 +566,7 @@ namespace Unicode_Converter
             try
             {
                 ClearStatus();
+                selectedFileList.Clear();
                 foreach (FileList lstItem in fileListBox.SelectedItems)
                 {
                     _ = Convert.ToDouble(new FileInfo(lstItem.FileName).Length) / (1024.0 * 1024.0);

@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Net;
 using System.Windows;
+using RestSharp;
 using Unicode_Converter.Class;
 
 namespace Unicode_Converter {

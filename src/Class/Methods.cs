@@ -14,6 +14,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
 using MaterialDesignThemes.Wpf;
 using Unicode_Converter.Model;
 using Unicode_Converter.Properties;
+using Settings = Unicode_Converter.Properties.Settings;
 using System.Windows.Controls;
 using System.Management;
 using System.Windows.Interop;
@@ -547,12 +548,13 @@ namespace Unicode_Converter.Class
                     using (var sr = new StreamReader(fs, Encoding.Default))
                     {
                         var editAllText = sr.ReadToEnd();
+                        var input = metaFont.FontSelection[0].Input;
                         var groupF = (from g in MainWindow.ClsGeneral.groupDt.AsEnumerable()
-                            where g["Font"].ToString() == metaFont.FontSelection[0].Input
+                            where g["Font"].ToString() == input
                             select g["Group"].ToString()).FirstOrDefault();
 
                         var type = (from g in MainWindow.ClsGeneral.groupDt.AsEnumerable()
-                            where g["Font"].ToString() == metaFont.FontSelection[0].Input
+                            where g["Font"].ToString() == input
                             select g["Type"].ToString()).FirstOrDefault();
                         // A font missing from groupDt falls back to the Devanagari rule set.
                         if (type == null) type = "Devanagari";
