@@ -55,6 +55,8 @@ namespace Unicode_Converter.Class
             };
             try
             {
+                // A failed Open must not leave the last, already closed document for the catch to close.
+                _document = null;
                 _document = WordprocessingDocument.Open(fileName, false);
                 // Only the Ascii attribute is read. fontlist is replaced here, then header,
                 // footer, endnote and footnote fonts are appended, so it may hold duplicates until
@@ -226,6 +228,8 @@ namespace Unicode_Converter.Class
             {
                 // Opened for editing; the SDK saves changes back to oFile when the package is
                 // closed, so the source file is overwritten in place.
+                // A failed Open must not leave the last, already closed document for the catch to close.
+                _document = null;
                 _document = WordprocessingDocument.Open(oFile, true);
 
                 // Areas are converted in the order body, header, footer, footnotes, endnotes. Each
