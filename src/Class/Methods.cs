@@ -226,10 +226,10 @@ namespace Unicode_Converter.Class
         {
             try
             {
-                // Opened for editing; the SDK saves changes back to oFile when the package is
-                // closed, so the source file is overwritten in place.
                 // A failed Open must not leave the last, already closed document for the catch to close.
                 _document = null;
+                // Opened for editing; the SDK saves changes back to oFile when the package is
+                // closed, so the source file is overwritten in place.
                 _document = WordprocessingDocument.Open(oFile, true);
 
                 // Areas are converted in the order body, header, footer, footnotes, endnotes. Each
