@@ -432,6 +432,7 @@ namespace Unicode_Converter.Class
                 foreach (var font in selectedFont)
                 {
                     var xRun = headerS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                        c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
                         ((c.RunProperties.RunFonts.Ascii != null && c.RunProperties.RunFonts.Ascii.Value == font.Input) ||
@@ -458,6 +459,7 @@ namespace Unicode_Converter.Class
                 foreach (var font in selectedFont)
                 {
                     var xRun = footerS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                        c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
                         ((c.RunProperties.RunFonts.Ascii != null && c.RunProperties.RunFonts.Ascii.Value == font.Input) ||
@@ -484,6 +486,7 @@ namespace Unicode_Converter.Class
                 foreach (var font in selectedFont)
                 {
                     var xRun = FootNoteS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                        c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
                         ((c.RunProperties.RunFonts.Ascii != null && c.RunProperties.RunFonts.Ascii.Value == font.Input) ||
@@ -510,6 +513,7 @@ namespace Unicode_Converter.Class
                 foreach (var font in selectedFont)
                 {
                     var xRun = EndNoteS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                        c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
                         ((c.RunProperties.RunFonts.Ascii != null && c.RunProperties.RunFonts.Ascii.Value == font.Input) ||

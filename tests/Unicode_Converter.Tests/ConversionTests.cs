@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using DocumentFormat.OpenXml.Wordprocessing;
 using MaterialDesignThemes.Wpf;
 using Unicode_Converter.Class;
 using Unicode_Converter.Model;
@@ -62,8 +63,10 @@ namespace Unicode_Converter.Tests
         [Fact]
         public void DocxConvertsEveryTickedAreaAndLeavesTheRest()
         {
+            // The footer's page-number field code is in the input font but has no text to convert.
+            var pageField = new Run(new RunProperties(new RunFonts { Ascii = "Kruti Dev 010" }), new FieldCode(" PAGE "));
             var file = Docx.Create(new[] { Docx.Run("Kruti Dev 010", "fgUnh "), Docx.Run("Arial", "Hindi") },
-                new[] { Docx.Run("Kruti Dev 010", "Hkkjr") }, new[] { Docx.Run("Kruti Dev 010", "fo|ky;") },
+                new[] { Docx.Run("Kruti Dev 010", "Hkkjr") }, new[] { Docx.Run("Kruti Dev 010", "fo|ky;"), pageField },
                 new[] { Docx.Run("Gujarati MT", "µÝºÏÚÂ") }, new[] { Docx.Run("Kruti Dev 010", "dk;Z") });
             var fonts = new List<string>();
             var detail = Methods.GetFontsFromDocx(file, ref fonts, 1);
@@ -77,7 +80,7 @@ namespace Unicode_Converter.Tests
             {
                 new[] { "Mangal:हिन्दी ", "Arial:Hindi" },
                 new[] { "Kruti Dev 010:Hkkjr" },
-                new[] { "Nirmala UI:विद्यालय" },
+                new[] { "Nirmala UI:विद्यालय", "Kruti Dev 010: PAGE " },
                 new[] { "Nirmala UI:ગુજરાત" },
                 new[] { "Nirmala UI:कार्य" }
             }, Docx.Read(file));
