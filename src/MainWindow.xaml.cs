@@ -1006,7 +1006,8 @@ namespace Unicode_Converter
 
             foreach (var a in regexResult)
             {
-                UnicodeTextBox.Text = Regex.Replace(UnicodeTextBox.Text, a.Key, a.Value);
+                // Blank Find rows are skipped, as in Methods.CommonFunction.
+                if (a.Key != "") UnicodeTextBox.Text = Regex.Replace(UnicodeTextBox.Text, a.Key, a.Value);
             }
         }
 
@@ -1062,7 +1063,7 @@ namespace Unicode_Converter
                     .Select(p => new KeyValuePair<string, string>(p["Find"].ToString(), p["Replace"].ToString())).ToList();
                 foreach (var a in regexResult)
                 {
-                    outText = Regex.Replace(outText, a.Key, a.Value);
+                    if (a.Key != "") outText = Regex.Replace(outText, a.Key, a.Value);
                 }
                 // Column 2 holds the font names belonging to the group, shown as the choices for
                 // that row.

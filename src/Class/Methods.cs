@@ -585,7 +585,8 @@ namespace Unicode_Converter.Class
                                 new KeyValuePair<string, string>(p["Find"].ToString(), p["Replace"].ToString()))
                             .ToList())
                         {
-                            editAllText = Regex.Replace(editAllText, regMap.Key, regMap.Value);
+                            // Blank Find rows are skipped, as in CommonFunction.
+                            if (regMap.Key != "") editAllText = Regex.Replace(editAllText, regMap.Key, regMap.Value);
                         }
 
                         File.WriteAllText(oFile, editAllText);

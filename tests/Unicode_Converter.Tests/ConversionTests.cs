@@ -110,5 +110,25 @@ namespace Unicode_Converter.Tests
             Assert.Equal("हैं", ConvertTxt("gaS", "Kruti Dev 010"));
             UsrAccess.Garbage = false;
         }
+
+        [Fact]
+        public void ARuleWithABlankFindIsSkipped()
+        {
+            var blank = MainWindow.ClsGeneral.regexDt.NewRow();
+            blank["Type"] = "Devanagari";
+            blank["Find"] = "";
+            blank["Replace"] = "x";
+            blank["Garbage"] = "False";
+            MainWindow.ClsGeneral.regexDt.Rows.Add(blank);
+            try
+            {
+                Assert.Equal("हिन्दी", ConvertTxt("fgUnh", "Kruti Dev 010"));
+                Assert.Equal("Nirmala UI:हिन्दी", ConvertDocx("fgUnh", "Kruti Dev 010"));
+            }
+            finally
+            {
+                MainWindow.ClsGeneral.regexDt.Rows.Remove(blank);
+            }
+        }
     }
 }
