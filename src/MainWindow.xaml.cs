@@ -548,10 +548,10 @@ namespace Unicode_Converter
                 filter = "*.txt,*.docx";
                 // Searches all subfolders.
                 var files = Directory.GetFiles(folderName, "*.*", SearchOption.AllDirectories)
-                    .OfType<string>().Where(s => filter.Contains(Path.GetExtension(s).ToLower())).ToArray();
+                    .OfType<string>().Where(s => filter.Split(',').Contains("*" + Path.GetExtension(s).ToLower())).ToArray();
                 FileSelection(files);
             }
-            catch (SecurityException ex)
+            catch (Exception ex) when (ex is SecurityException || ex is UnauthorizedAccessException)
             {
                 ShowError(ex);
                 MessageBox.Show($"Error message: {ex.Message}\n\nDetails:\n\n{ex.StackTrace}");
