@@ -565,6 +565,7 @@ namespace Unicode_Converter
         {
             try
             {
+                if (fontWorker?.IsBusy == true || conversionWorker?.IsBusy == true) return;
                 ClearStatus();
                 selectedFileList.Clear();
                 foreach (FileList lstItem in fileListBox.SelectedItems)
@@ -729,6 +730,8 @@ namespace Unicode_Converter
         {
             try
             {
+                // One job at a time: both workers share fModel and Methods' single document.
+                if (fontWorker?.IsBusy == true || conversionWorker?.IsBusy == true) return;
                 ClearStatus();
                 if (_fileList.Count == 0)
                 {
