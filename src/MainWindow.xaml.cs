@@ -1009,7 +1009,7 @@ namespace Unicode_Converter
 
             foreach (var a in regexResult)
             {
-                // Blank Find rows are skipped, as in Methods.CommonFunction.
+                // Blank Find rows are skipped, as in Methods.ApplyCleanupRules.
                 if (a.Key != "") UnicodeTextBox.Text = Regex.Replace(UnicodeTextBox.Text, a.Key, a.Value);
             }
         }

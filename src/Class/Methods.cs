@@ -104,13 +104,13 @@ namespace Unicode_Converter.Class
 
                 if (_document.MainDocumentPart.FootnotesPart != null)
                 {
-                    var footnotes = _document.MainDocumentPart.FootnotesPart.Footnotes.Elements<Footnote>()
+                    var footnoteFonts = _document.MainDocumentPart.FootnotesPart.Footnotes.Elements<Footnote>()
                         .SelectMany(c => c.Descendants<RunFonts>()
                             .Where(f => f.Ascii != null && f.Ascii.HasValue).Select(f => f.Ascii.InnerText)
                             .Distinct().ToList());
 
-                    fontlist.AddRange(footnotes);
-                    AddFontList("FootNotes", footnotes.Distinct().ToList(), ref metaData);
+                    fontlist.AddRange(footnoteFonts);
+                    AddFontList("FootNotes", footnoteFonts.Distinct().ToList(), ref metaData);
                 }
 
                 // The returned list is the union of all areas, de-duplicated and sorted, while
@@ -269,7 +269,7 @@ namespace Unicode_Converter.Class
             }
         }
 
-        public static void CharReplace(ref List<Run> textRun, string infont, string outfont)
+        public static void CharReplace(ref List<Run> runs, string infont, string outfont)
         {
             var group = (from g in MainWindow.ClsGeneral.groupDt.AsEnumerable()
                 where g["Font"].ToString() == infont
@@ -283,26 +283,26 @@ namespace Unicode_Converter.Class
                     MainWindow.ClsGeneral.charDt.AsEnumerable().Where(x => p["Unicode"].ToString() == x["CharIn"].ToString()).Select(x => x["CharOut"].ToString())
                         .FirstOrDefault() ??
                     p["Unicode"].ToString())).ToList();
-            foreach (var text in textRun)
+            foreach (var run in runs)
             {
                 // Each character is looked up on its own, so only single-character Legacy keys can
                 // match here. A character with no entry yields null, which string.Join writes as
                 // nothing. Values of a duplicated key are concatenated.
-                var textI = text.GetFirstChild<Text>().Text.Select(s => s.ToString()).ToArray();
+                var characters = run.GetFirstChild<Text>().Text.Select(s => s.ToString()).ToArray();
                 var output = string.Join("",
-                    textI.AsEnumerable().Select(ch =>
-                        mapChars.Where(x => x.Key == ch.ToString()).Select(x => x.Value)
+                    characters.Select(ch =>
+                        mapChars.Where(x => x.Key == ch).Select(x => x.Value)
                             .DefaultIfEmpty().Aggregate((a, b) => a + b)).ToArray());
 
-                text.GetFirstChild<Text>().Text = output;
+                run.GetFirstChild<Text>().Text = output;
 
                 // Every script slot is set to the output font so no script range keeps the legacy
                 // font. Each run must already have RunProperties with RunFonts and a Text child.
-                text.GetFirstChild<RunProperties>().RunFonts.Ascii = outfont;
-                text.GetFirstChild<RunProperties>().RunFonts.ComplexScript = outfont;
-                text.GetFirstChild<RunProperties>().RunFonts.EastAsia = outfont;
-                text.GetFirstChild<RunProperties>().RunFonts.HighAnsi = outfont;
-                text.GetFirstChild<RunProperties>().RunFonts.Ascii.InnerText = outfont;
+                run.GetFirstChild<RunProperties>().RunFonts.Ascii = outfont;
+                run.GetFirstChild<RunProperties>().RunFonts.ComplexScript = outfont;
+                run.GetFirstChild<RunProperties>().RunFonts.EastAsia = outfont;
+                run.GetFirstChild<RunProperties>().RunFonts.HighAnsi = outfont;
+                run.GetFirstChild<RunProperties>().RunFonts.Ascii.InnerText = outfont;
             }
 
             if (infont == "ved")
@@ -311,44 +311,44 @@ namespace Unicode_Converter.Class
                 // replace handles the sequence split across two runs, the second the sequence
                 // inside one run. Both keep the count of 가 equal to the run count, so the split
                 // maps back one to one.
-                var edit = string.Join("가", textRun.Select(x => x.GetFirstChild<Text>().Text).ToList());
+                var edit = string.Join("가", runs.Select(x => x.GetFirstChild<Text>().Text).ToList());
                 edit = edit.Replace("त्त가क्", "क्가त").Replace("त्तक्", "क्त");
                 var editList = edit.Split('가');
                 var i = 0;
-                foreach (var text in textRun)
+                foreach (var run in runs)
                 {
-                    text.GetFirstChild<Text>().Text = editList[i];
+                    run.GetFirstChild<Text>().Text = editList[i];
                     i++;
                 }
             }
         }
 
         /// <summary>
-        /// Common Function For Conversion Of Texts To Target Fonts Used By All Docx Functions
+        /// Applies the cleanup rules of the selected fonts' types across the text nodes of one .docx area
         /// </summary>
-        /// <param name="totTexft"></param>
+        /// <param name="textNodes"></param>
         /// <param name="selectedFont"></param>
-        public static void CommonFunction(ref List<Text> totTexft, List<FontSelection> selectedFont)
+        public static void ApplyCleanupRules(ref List<Text> textNodes, List<FontSelection> selectedFont)
         {
             // Every text node is joined with the separator 가 so the cleanup rules can match across
             // run boundaries. The split below maps pieces back by position, so the rules must
             // neither add nor remove a 가, or pieces land in the wrong node or the index runs past
             // the end.
-            var edit = string.Join("가", totTexft.Select(x => x.Text).ToList());
-            var keyValuePairs = new List<string>();
+            var edit = string.Join("가", textNodes.Select(x => x.Text).ToList());
+            var types = new List<string>();
             foreach (var font in selectedFont)
             {
                 var type = (from g in MainWindow.ClsGeneral.groupDt.AsEnumerable()
                     where g["Font"].ToString() == font.Input
                     select g["Type"].ToString()).FirstOrDefault();
-                keyValuePairs.Add(type);
+                types.Add(type);
             }
             // Rule types run in reverse order of first appearance in selectedFont. Within a type,
             // rules run in table order, and each rule sees the output of the ones before it.
-            keyValuePairs = keyValuePairs.Distinct().Reverse().ToList();
+            types = types.Distinct().Reverse().ToList();
 
             var regexKeys = new List<KeyValuePair<string, string>>();
-            foreach (var item in keyValuePairs)
+            foreach (var item in types)
             {
                 // Rules flagged Garbage run only when UsrAccess.Garbage is on; unflagged rules
                 // always run.
@@ -377,7 +377,7 @@ namespace Unicode_Converter.Class
             }
             var editList = edit.Split('가');
             var i = 0;
-            foreach (var text in totTexft)
+            foreach (var text in textNodes)
             {
                 // A w:t without xml:space="preserve" may lose a trailing space when the document
                 // is read. The mode is set when a piece ends in a space and no mode is set yet.
@@ -396,7 +396,7 @@ namespace Unicode_Converter.Class
             {
                 // A run matches when any of its Ascii, EastAsia or HighAnsi fonts names the input
                 // font, although detection collected Ascii names only.
-                var xRun = wordDocument.MainDocumentPart.Document.Body.Descendants<Run>().Where(x =>
+                var runs = wordDocument.MainDocumentPart.Document.Body.Descendants<Run>().Where(x =>
                     x.ChildElements.Count(c => c.LocalName == "t") != 0 &&
                     x.RunProperties != null &&
                     x.RunProperties.RunFonts != null && !string.IsNullOrEmpty(x.InnerText) &&
@@ -404,22 +404,22 @@ namespace Unicode_Converter.Class
                     ((x.RunProperties.RunFonts.Ascii != null && x.RunProperties.RunFonts.Ascii.Value == font.Input) ||
                      (x.RunProperties.RunFonts.EastAsia != null && x.RunProperties.RunFonts.EastAsia.Value == font.Input) ||
                      (x.RunProperties.RunFonts.HighAnsi != null && x.RunProperties.RunFonts.HighAnsi.Value == font.Input))).ToList();
-                if (xRun.Count == 0) continue;
+                if (runs.Count == 0) continue;
 
-                CharReplace(ref xRun, font.Input, font.SelectedItem);
+                CharReplace(ref runs, font.Input, font.SelectedItem);
                 // The assignment sits inside Select, and ToList forces it to run, renaming every
                 // RunFonts whose Ascii still names the input font. Removing ToList would skip the
                 // rename.
-                var fontA = _document.MainDocumentPart.Document.Descendants<RunFonts>().Where(c =>
+                _document.MainDocumentPart.Document.Descendants<RunFonts>().Where(c =>
                     c.Ascii != null && c.Ascii.HasValue && (string) c.Ascii == font.Input).Select(c => c.Ascii.InnerText =
                     font.SelectedItem).Distinct().ToList();
             }
 
             // Cleanup rules run over every text node in the body, converted or not, and only after
             // all fonts are mapped, so rules see the final characters across runs.
-            var totTexft = wordDocument.MainDocumentPart.Document.Body.Descendants<Text>().Where(x => x.Text != null)
+            var textNodes = wordDocument.MainDocumentPart.Document.Body.Descendants<Text>().Where(x => x.Text != null)
                 .ToList();
-            CommonFunction(ref totTexft, selectedFont);
+            ApplyCleanupRules(ref textNodes, selectedFont);
         }
 
         private static void ConversionProcessHeader(ref WordprocessingDocument wordDocument,
@@ -427,11 +427,11 @@ namespace Unicode_Converter.Class
         {
             if (wordDocument.MainDocumentPart.HeaderParts != null)
             {
-                var headerS = wordDocument.MainDocumentPart.HeaderParts.Select(x => x.Header);
+                var headers = wordDocument.MainDocumentPart.HeaderParts.Select(x => x.Header);
 
                 foreach (var font in selectedFont)
                 {
-                    var xRun = headerS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                    var runs = headers.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
                         c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
@@ -439,13 +439,13 @@ namespace Unicode_Converter.Class
                          (c.RunProperties.RunFonts.EastAsia != null && c.RunProperties.RunFonts.EastAsia.Value == font.Input) ||
                          (c.RunProperties.RunFonts.HighAnsi != null &&
                           c.RunProperties.RunFonts.HighAnsi.Value == font.Input))).ToList();
-                    if (xRun.Count != 0)
-                        CharReplace(ref xRun, font.Input, font.SelectedItem);
+                    if (runs.Count != 0)
+                        CharReplace(ref runs, font.Input, font.SelectedItem);
                 }
 
-                var totTexft = headerS
+                var textNodes = headers
                     .SelectMany(c => c.Descendants<Text>().Where(x => x.Text != null)).ToList();
-                CommonFunction(ref totTexft, selectedFont);
+                ApplyCleanupRules(ref textNodes, selectedFont);
             }
         }
 
@@ -454,11 +454,11 @@ namespace Unicode_Converter.Class
         {
             if (wordDocument.MainDocumentPart.FooterParts != null)
             {
-                var footerS = wordDocument.MainDocumentPart.FooterParts.Select(x => x.Footer);
+                var footers = wordDocument.MainDocumentPart.FooterParts.Select(x => x.Footer);
 
                 foreach (var font in selectedFont)
                 {
-                    var xRun = footerS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                    var runs = footers.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
                         c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
@@ -466,13 +466,13 @@ namespace Unicode_Converter.Class
                          (c.RunProperties.RunFonts.EastAsia != null && c.RunProperties.RunFonts.EastAsia.Value == font.Input) ||
                          (c.RunProperties.RunFonts.HighAnsi != null &&
                           c.RunProperties.RunFonts.HighAnsi.Value == font.Input))).ToList();
-                    if (xRun.Count != 0)
-                        CharReplace(ref xRun, font.Input, font.SelectedItem);
+                    if (runs.Count != 0)
+                        CharReplace(ref runs, font.Input, font.SelectedItem);
                 }
 
-                var totTexft = footerS
+                var textNodes = footers
                     .SelectMany(c => c.Descendants<Text>().Where(x => x.Text != null)).ToList();
-                CommonFunction(ref totTexft, selectedFont);
+                ApplyCleanupRules(ref textNodes, selectedFont);
             }
         }
 
@@ -481,11 +481,11 @@ namespace Unicode_Converter.Class
         {
             if (wordDocument.MainDocumentPart.FootnotesPart != null)
             {
-                var FootNoteS = wordDocument.MainDocumentPart.FootnotesPart.Footnotes.Elements<Footnote>();
+                var footnotes = wordDocument.MainDocumentPart.FootnotesPart.Footnotes.Elements<Footnote>();
 
                 foreach (var font in selectedFont)
                 {
-                    var xRun = FootNoteS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                    var runs = footnotes.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
                         c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
@@ -493,13 +493,13 @@ namespace Unicode_Converter.Class
                          (c.RunProperties.RunFonts.EastAsia != null && c.RunProperties.RunFonts.EastAsia.Value == font.Input) ||
                          (c.RunProperties.RunFonts.HighAnsi != null &&
                           c.RunProperties.RunFonts.HighAnsi.Value == font.Input))).ToList();
-                    if (xRun.Count != 0)
-                        CharReplace(ref xRun, font.Input, font.SelectedItem);
+                    if (runs.Count != 0)
+                        CharReplace(ref runs, font.Input, font.SelectedItem);
                 }
 
-                var totTexft = FootNoteS
+                var textNodes = footnotes
                     .SelectMany(c => c.Descendants<Text>().Where(x => x.Text != null)).ToList();
-                CommonFunction(ref totTexft, selectedFont);
+                ApplyCleanupRules(ref textNodes, selectedFont);
             }
         }
 
@@ -508,11 +508,11 @@ namespace Unicode_Converter.Class
         {
             if (wordDocument.MainDocumentPart.EndnotesPart != null)
             {
-                var EndNoteS = wordDocument.MainDocumentPart.EndnotesPart.Endnotes.Elements<Endnote>();
+                var endnotes = wordDocument.MainDocumentPart.EndnotesPart.Endnotes.Elements<Endnote>();
 
                 foreach (var font in selectedFont)
                 {
-                    var xRun = EndNoteS.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
+                    var runs = endnotes.SelectMany(c => c.Descendants<Run>()).ToList().Where(c =>
                         c.ChildElements.Count(x => x.LocalName == "t") != 0 &&
                         c.RunProperties != null &&
                         c.RunProperties.RunFonts != null && !string.IsNullOrEmpty(c.InnerText) &&
@@ -520,13 +520,13 @@ namespace Unicode_Converter.Class
                          (c.RunProperties.RunFonts.EastAsia != null && c.RunProperties.RunFonts.EastAsia.Value == font.Input) ||
                          (c.RunProperties.RunFonts.HighAnsi != null &&
                           c.RunProperties.RunFonts.HighAnsi.Value == font.Input))).ToList();
-                    if (xRun.Count != 0)
-                        CharReplace(ref xRun, font.Input, font.SelectedItem);
+                    if (runs.Count != 0)
+                        CharReplace(ref runs, font.Input, font.SelectedItem);
                 }
 
-                var totTexft = EndNoteS
+                var textNodes = endnotes
                     .SelectMany(c => c.Descendants<Text>().Where(x => x.Text != null)).ToList();
-                CommonFunction(ref totTexft, selectedFont);
+                ApplyCleanupRules(ref textNodes, selectedFont);
             }
         }
 
@@ -585,7 +585,7 @@ namespace Unicode_Converter.Class
                                 new KeyValuePair<string, string>(p["Find"].ToString(), p["Replace"].ToString()))
                             .ToList())
                         {
-                            // Blank Find rows are skipped, as in CommonFunction.
+                            // Blank Find rows are skipped, as in ApplyCleanupRules.
                             if (regMap.Key != "") editAllText = Regex.Replace(editAllText, regMap.Key, regMap.Value);
                         }
 
