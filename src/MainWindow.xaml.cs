@@ -421,19 +421,19 @@ namespace Unicode_Converter
             if (e.AddedItems.Count > 0)
             {
                 var addedItem = (FileList)e.AddedItems[0];
-                var flistBxItem = FindVisualChild<CheckBox>((ListViewItem)fileListBox.ItemContainerGenerator.ContainerFromItem(addedItem));
-                if (flistBxItem != null)
+                var checkBox = FindVisualChild<CheckBox>(fileListBox.ItemContainerGenerator.ContainerFromItem(addedItem));
+                if (checkBox != null)
                 {
-                    flistBxItem.IsChecked = true;
+                    checkBox.IsChecked = true;
                 }
             }
             else
             {
                 var removedItem = (FileList)e.RemovedItems[0];
-                var flistBxItem = FindVisualChild<CheckBox>((ListViewItem)fileListBox.ItemContainerGenerator.ContainerFromItem(removedItem));
-                if (flistBxItem != null)
+                var checkBox = FindVisualChild<CheckBox>(fileListBox.ItemContainerGenerator.ContainerFromItem(removedItem));
+                if (checkBox != null)
                 {
-                    flistBxItem.IsChecked = false;
+                    checkBox.IsChecked = false;
                 }
             }
         }
@@ -503,7 +503,6 @@ namespace Unicode_Converter
             _fileList.AddRange(files);
             // Duplicates are dropped and paths sorted, so files picked twice appear once.
             _fileList = _fileList
-                .Select(d => d)
                 .Distinct()
                 .OrderBy(x => x).ToList();
 
@@ -544,11 +543,10 @@ namespace Unicode_Converter
             {
                 var folderName = fbd.FileName;
                 if (String.IsNullOrEmpty(folderName)) return;
-                var filter = "";
-                filter = "*.txt,*.docx";
+                var filter = "*.txt,*.docx";
                 // Searches all subfolders.
                 var files = Directory.GetFiles(folderName, "*.*", SearchOption.AllDirectories)
-                    .OfType<string>().Where(s => filter.Split(',').Contains("*" + Path.GetExtension(s).ToLower())).ToArray();
+                    .Where(s => filter.Split(',').Contains("*" + Path.GetExtension(s).ToLower())).ToArray();
                 FileSelection(files);
             }
             catch (Exception ex) when (ex is SecurityException || ex is UnauthorizedAccessException)
@@ -570,19 +568,13 @@ namespace Unicode_Converter
                 selectedFileList.Clear();
                 foreach (FileList lstItem in fileListBox.SelectedItems)
                 {
-                    _ = Convert.ToDouble(new FileInfo(lstItem.FileName).Length) / (1024.0 * 1024.0);
-                    if (lstItem.FileName.ToUpper().EndsWith(".DOCX"))
-                    {
-                        selectedFileList.Add(lstItem.FileName);
-                    }
-                    else
-                    {
-                        selectedFileList.Add(lstItem.FileName);
-                    }
+                    // Reading the length throws for a file that no longer exists; the catch shows it.
+                    _ = new FileInfo(lstItem.FileName).Length;
+                    selectedFileList.Add(lstItem.FileName);
                 }
 
                 // With nothing ticked, nothing happens and no message is shown.
-                if (selectedFileList.Count() != 0)
+                if (selectedFileList.Count != 0)
                 {
 
                     timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
@@ -627,13 +619,13 @@ namespace Unicode_Converter
 
                 foreach (var file in selectedFileList)
                 {
-                    string s = i.ToString() + " out of " + selectedFileList.Count;
+                    var progress = i + " out of " + selectedFileList.Count;
                     // Integer division, e.g. with 3 files: 33, 66, 100.
                     var percent = (i * 100) / (selectedFileList.Count);
 
                     if (!fontWorker.CancellationPending)
                     {
-                        fontWorker.ReportProgress(percent, s);
+                        fontWorker.ReportProgress(percent, progress);
                         if (file.ToUpper().EndsWith(".DOCX"))
                         {
                             fModel.FileList.Add(Methods.GetFontsFromDocx(file, ref _fontlist, i));
@@ -683,12 +675,12 @@ namespace Unicode_Converter
         protected void fontWorker_RunWorkerCompleted(object sender,
                                   RunWorkerCompletedEventArgs e)
         {
-            if ((e.Cancelled == true))
+            if (e.Cancelled)
             {
                 _SError.Text = "User Cancelled";
             }
 
-            else if (!(e.Error == null))
+            else if (e.Error != null)
             {
                 _SErrorImg.Visibility = Visibility.Visible;
                 _SError.Text = "An error has occured";
@@ -787,14 +779,14 @@ namespace Unicode_Converter
                     FileDetail fl = fModel.FileList[x];
                     var file = fl.FileName;
                     // fModel was built from selectedFileList, so this count matches the loop.
-                    string s = i + " out of " + selectedFileList.Count;
+                    var progress = i + " out of " + selectedFileList.Count;
                     // The bar restarts for each file: 0, then 11 after the copy, 30 for .docx,
                     // then 100.
-                    conversionWorker.ReportProgress(0, s);
+                    conversionWorker.ReportProgress(0, progress);
 
                     // Output goes beside the source with a suffix, e.g. C:\docs\report.docx
                     // becomes C:\docs\report_Converted.docx. The source file is never written to.
-                    string convertedFile = Path.GetFileNameWithoutExtension(file) + "_Converted" + Path.GetExtension(file); ;
+                    string convertedFile = Path.GetFileNameWithoutExtension(file) + "_Converted" + Path.GetExtension(file);
                     convertedFile = Path.Combine(Path.GetDirectoryName(file), convertedFile);
                     if (File.Exists(convertedFile))
                     {
@@ -803,19 +795,19 @@ namespace Unicode_Converter
                         File.Delete(convertedFile);
                     }
                     File.Copy(file, convertedFile);
-                    conversionWorker.ReportProgress(11, s);
+                    conversionWorker.ReportProgress(11, progress);
                     if (!conversionWorker.CancellationPending)
                     {
                         if (convertedFile.ToUpper().EndsWith(".DOCX"))
                         {
-                            conversionWorker.ReportProgress(30, s);
+                            conversionWorker.ReportProgress(30, progress);
                             Methods.DocxConversion(convertedFile, ref fl);
                         }
                         else
                         {
                             Methods.TxtConversion(convertedFile, ref fl);
                         }
-                        conversionWorker.ReportProgress(100, s);
+                        conversionWorker.ReportProgress(100, progress);
                     }
                     else
                     {
@@ -895,7 +887,7 @@ namespace Unicode_Converter
             List<string> fonts = new();
             var group = ClsGeneral.groupDt.AsEnumerable().Where(s => s.Field<string>("Font") == font)
                 .Select(s => s.Field<string>("Type")).FirstOrDefault();
-            if (@group == "Devanagari" || @group == "Gujarati")
+            if (group == "Devanagari" || group == "Gujarati")
                 fonts = ClsGeneral.UnicodeMeta.AsEnumerable().Where(s => s.Field<string>("Type") == group).Select(s => s.Field<string>("OutFont")).Distinct().ToList();
 
             if (fonts.Count == 0)
@@ -918,9 +910,9 @@ namespace Unicode_Converter
 
                 var group = ClsGeneral.groupDt.AsEnumerable().Where(s => s.Field<string>("Font") == font)
                     .Select(s => s.Field<string>("Type")).FirstOrDefault();
-                if (@group == "Devanagari")
+                if (group == "Devanagari")
                     setFont = Properties.Settings.Default.DevD;
-                else if (@group == "Gujarati")
+                else if (group == "Gujarati")
                     setFont = Properties.Settings.Default.GujD;
                 // Side effect: the Garbage setting overwrites UsrAccess.Garbage, including the
                 // true set by the licence check.
@@ -966,17 +958,17 @@ namespace Unicode_Converter
 
         }
 
-        #region Pending
+        #region Text Panel
 
         private void Convert_From_Textbox(object sender, RoutedEventArgs e)
         {
             if (LegacyCombo.SelectedItem == null) return;
 
-            var value = ClsGeneral.groupDt.AsEnumerable().Where(g => g["Font"].ToString() == LegacyCombo.SelectedItem.ToString())
+            var group = ClsGeneral.groupDt.AsEnumerable().Where(g => g["Font"].ToString() == LegacyCombo.SelectedItem.ToString())
                 .Select(g => g["Group"].ToString()).FirstOrDefault();
 
             // A font with no group leaves the output box unchanged.
-            if (value == null) return;
+            if (group == null) return;
 
             var type = ClsGeneral.groupDt.AsEnumerable().Where(g => g["Font"].ToString() == LegacyCombo.SelectedItem.ToString())
                 .Select(g => g["Type"].ToString()).FirstOrDefault()??"Devanagari";
@@ -985,7 +977,7 @@ namespace Unicode_Converter
             // Each Legacy→Unicode pair of the group's table is passed through CharDt. The first
             // row whose CharIn equals the Unicode value gives CharOut; with no match, the Unicode
             // value is kept.
-            var mapping = ClsGeneral.mapDs.Tables[value].AsEnumerable().Select(p => new KeyValuePair<string, string>(p["Legacy"].ToString(), ClsGeneral.charDt.AsEnumerable().Where(x => p["Unicode"].ToString() == x["CharIn"].ToString()).Select(x => x["CharOut"].ToString()).FirstOrDefault() ?? p["Unicode"].ToString())).ToList();
+            var mapping = ClsGeneral.mapDs.Tables[group].AsEnumerable().Select(p => new KeyValuePair<string, string>(p["Legacy"].ToString(), ClsGeneral.charDt.AsEnumerable().Where(x => p["Unicode"].ToString() == x["CharIn"].ToString()).Select(x => x["CharOut"].ToString()).FirstOrDefault() ?? p["Unicode"].ToString())).ToList();
 
             UnicodeTextBox.Text = LegacyTextBox.Text;
 
@@ -996,7 +988,7 @@ namespace Unicode_Converter
                 // String.Replace throws ArgumentException on an empty search string, so rows with
                 // an empty Legacy value are skipped.
                 if (m.Key != "")
-                    UnicodeTextBox.Text = UnicodeTextBox.Text.Replace((string)m.Key, (string)m.Value);
+                    UnicodeTextBox.Text = UnicodeTextBox.Text.Replace(m.Key, m.Value);
             }
 
             // Only rules of this font's Type are used. A rule with Garbage false always applies; a
@@ -1034,7 +1026,6 @@ namespace Unicode_Converter
         private void Convert_AllFont(object sender, RoutedEventArgs e)
         {
             List<MultipleFonts> mfList = new();
-            List<string> fontGroup = new();
             var type = "";
             switch (ConvertAllFonts.SelectedIndex)
             {
@@ -1045,15 +1036,14 @@ namespace Unicode_Converter
                     type = "Gujarati";
                     break;
             }
-            // GroupDt is read by column position here: column 0 is matched as the type and column
-            // 1 as the group (a table name in mapDs). Reordering the columns in the mapping XML
-            // changes this method. With "All" (index 0) type stays "", and that matches every row.
-            fontGroup = ClsGeneral.groupDt.AsEnumerable().Where(x => x != null && (x[0].ToString() == type || type == "")).Select(x => x[1].ToString()).Distinct().OrderBy(x => x).ToList();
+            // Each group is a table name in mapDs. With "All" (index 0) type stays "", and that
+            // matches every row.
+            var groups = ClsGeneral.groupDt.AsEnumerable().Where(x => x != null && (x["Type"].ToString() == type || type == "")).Select(x => x["Group"].ToString()).Distinct().OrderBy(x => x).ToList();
 
             var index = 1;
-            foreach (var font in fontGroup)
+            foreach (var group in groups)
             {
-                var mapping = ClsGeneral.mapDs.Tables[font].AsEnumerable().Select(
+                var mapping = ClsGeneral.mapDs.Tables[group].AsEnumerable().Select(
                     p => new KeyValuePair<string, string>(p["Legacy"].ToString(), ClsGeneral.charDt.AsEnumerable().Where(x => p["Unicode"].ToString() == x["CharIn"].ToString()).Select(x => x["CharOut"].ToString()).FirstOrDefault() ?? p["Unicode"].ToString())).ToList();
                 var outText = LegacyTextBox.Text;
                 foreach (var m in mapping)
@@ -1068,11 +1058,10 @@ namespace Unicode_Converter
                 {
                     if (a.Key != "") outText = Regex.Replace(outText, a.Key, a.Value);
                 }
-                // Column 2 holds the font names belonging to the group, shown as the choices for
-                // that row.
-                var fontsInGroup = ClsGeneral.groupDt.AsEnumerable().Where(x => x != null && x[1].ToString() == font).Select(x => x[2].ToString()).Distinct().OrderBy(x => x).ToList();
+                // The fonts of the group are shown as the choices for that row.
+                var fontsInGroup = ClsGeneral.groupDt.AsEnumerable().Where(x => x != null && x["Group"].ToString() == group).Select(x => x["Font"].ToString()).Distinct().OrderBy(x => x).ToList();
 
-                mfList.Add(new MultipleFonts() { Index = index++, Group = font, Text = outText, Fonts = fontsInGroup });
+                mfList.Add(new MultipleFonts() { Index = index++, Group = group, Text = outText, Fonts = fontsInGroup });
             }
 
             AllFontsGrid.ItemsSource = mfList;
