@@ -557,7 +557,7 @@ namespace Unicode_Converter.Class
                     {
                         var editAllText = sr.ReadToEnd();
                         var input = metaFont.FontSelection[0].Input;
-                        var groupF = (from g in MainWindow.ClsGeneral.groupDt.AsEnumerable()
+                        var group = (from g in MainWindow.ClsGeneral.groupDt.AsEnumerable()
                             where g["Font"].ToString() == input
                             select g["Group"].ToString()).FirstOrDefault();
 
@@ -566,7 +566,7 @@ namespace Unicode_Converter.Class
                             select g["Type"].ToString()).FirstOrDefault();
                         // A font missing from groupDt falls back to the Devanagari rule set.
                         if (type == null) type = "Devanagari";
-                        foreach (var charMap in MainWindow.ClsGeneral.mapDs.Tables[groupF].AsEnumerable()
+                        foreach (var charMap in MainWindow.ClsGeneral.mapDs.Tables[group].AsEnumerable()
                             .Select(p =>
                                 new KeyValuePair<string, string>(p["Legacy"].ToString(),
                                     MainWindow.ClsGeneral.charDt.AsEnumerable().Where(x => p["Unicode"].ToString() == x["CharIn"].ToString()).Select(x => x["CharOut"].ToString())
